@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace Utils.Dialog
+{
+    /// <summary>
+    /// Picks one key/title pair; a double-click picks too.
+    /// </summary>
+    public class AskItem : AskDialog
+    {
+        private ListBox list_;
+
+        public AskItem(List<KeyValuePair<object, string>> values) : this(new ListBox { DisplayMember = "Value" }, values)
+        {
+        }
+
+        private AskItem(ListBox list, List<KeyValuePair<object, string>> values) : base("Choose", list, 240)
+        {
+            list_ = list;
+            foreach (var value in values)
+                list_.Items.Add(value);
+            if (list_.Items.Count > 0)
+                list_.SelectedIndex = 0;
+            list_.DoubleClick += (s, e) =>
+            {
+                if (list_.SelectedItem != null)
+                    DialogResult = DialogResult.OK;
+            };
+        }
+
+        public KeyValuePair<object, string> PairValue
+        {
+            get { return (KeyValuePair<object, string>)list_.SelectedItem; }
+        }
+    }
+}

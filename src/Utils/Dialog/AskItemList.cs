@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace Utils.Dialog
+{
+    /// <summary>
+    /// Ticks several key/title pairs.
+    /// </summary>
+    public class AskItemList : AskDialog
+    {
+        private CheckedListBox list_;
+
+        public AskItemList(List<KeyValuePair<object, string>> values) : this(new CheckedListBox { DisplayMember = "Value", CheckOnClick = true }, values)
+        {
+        }
+
+        private AskItemList(CheckedListBox list, List<KeyValuePair<object, string>> values) : base("Choose", list, 240)
+        {
+            list_ = list;
+            foreach (var value in values)
+                list_.Items.Add(value);
+        }
+
+        /// <summary>
+        /// Ticks the pairs with these keys, adding those the list lacks.
+        /// </summary>
+        public void AddValues(object[] pairs)
+        {
+            foreach (KeyValuePair<object, string> pair in pairs)
+            {
+                var index = list_.Items.Cast<KeyValuePair<object, string>>().ToList().FindIndex(x => Equals(x.Key, pair.Key));
+                if (index < 0)
+                    index = list_.Items.Add(pair);
+                list_.SetItemChecked(index, true);
+            }
+        }
+
+        /// <summary>
+        /// The ticked pairs, in list order.
+        /// </summary>
+        public object[] Values
+        {
+            get { return list_.CheckedItems.Cast<object>().ToArray(); }
+        }
+    }
+}

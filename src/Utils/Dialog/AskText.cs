@@ -1,0 +1,33 @@
+using System.Windows.Forms;
+
+namespace Utils.Dialog
+{
+    public class AskText : AskDialog
+    {
+        private MaskedTextBox text_;
+
+        public AskText() : this(new MaskedTextBox())
+        {
+        }
+
+        private AskText(MaskedTextBox text) : base("Value", text, 60)
+        {
+            text_ = text;
+        }
+
+        public string Value
+        {
+            get { return text_.Text; }
+            set { text_.Text = value; }
+        }
+
+        /// <summary>
+        /// When set, input goes through this mask.
+        /// </summary>
+        public string Mask
+        {
+            get { return text_.Mask; }
+            set { text_.Mask = value; }
+        }
+    }
+}
