@@ -4,15 +4,11 @@ namespace Utils.Dialog
 {
     public class AskDate : AskDialog
     {
-        private DateTimePicker picker_;
+        private DateTimePicker picker_ = new DateTimePicker { Format = DateTimePickerFormat.Short };
 
-        public AskDate() : this(new DateTimePicker { Format = DateTimePickerFormat.Short })
+        public AskDate() : base("Date", 60)
         {
-        }
-
-        private AskDate(DateTimePicker picker) : base("Date", picker, 60)
-        {
-            picker_ = picker;
+            SetEditor(picker_);
         }
 
         /// <summary>

@@ -8,14 +8,12 @@ namespace Utils.Dialog
     /// </summary>
     public class AskDialog : Form
     {
-        protected AskDialog(string title, Control editor, int height)
+        protected AskDialog(string title, int height)
         {
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
             var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
             buttons.Controls.AddRange(new Control[] { cancel, ok });
-            editor.Dock = DockStyle.Fill;
-            Controls.Add(editor);
             Controls.Add(buttons);
             AcceptButton = ok;
             CancelButton = cancel;
@@ -26,6 +24,16 @@ namespace Utils.Dialog
             MinimizeBox = false;
             MaximizeBox = false;
             ShowInTaskbar = false;
+        }
+
+        /// <summary>
+        /// Puts the editor above the buttons.
+        /// </summary>
+        protected void SetEditor(Control editor)
+        {
+            editor.Dock = DockStyle.Fill;
+            Controls.Add(editor);
+            editor.BringToFront();
         }
     }
 }

@@ -8,15 +8,11 @@ namespace Utils.Dialog
     /// </summary>
     public class AskItem : AskDialog
     {
-        private ListBox list_;
+        private ListBox list_ = new ListBox { DisplayMember = "Value" };
 
-        public AskItem(List<KeyValuePair<object, string>> values) : this(new ListBox { DisplayMember = "Value" }, values)
+        public AskItem(List<KeyValuePair<object, string>> values) : base("Choose", 240)
         {
-        }
-
-        private AskItem(ListBox list, List<KeyValuePair<object, string>> values) : base("Choose", list, 240)
-        {
-            list_ = list;
+            SetEditor(list_);
             foreach (var value in values)
                 list_.Items.Add(value);
             if (list_.Items.Count > 0)

@@ -9,15 +9,11 @@ namespace Utils.Dialog
     /// </summary>
     public class AskItemList : AskDialog
     {
-        private CheckedListBox list_;
+        private CheckedListBox list_ = new CheckedListBox { DisplayMember = "Value", CheckOnClick = true };
 
-        public AskItemList(List<KeyValuePair<object, string>> values) : this(new CheckedListBox { DisplayMember = "Value", CheckOnClick = true }, values)
+        public AskItemList(List<KeyValuePair<object, string>> values) : base("Choose", 240)
         {
-        }
-
-        private AskItemList(CheckedListBox list, List<KeyValuePair<object, string>> values) : base("Choose", list, 240)
-        {
-            list_ = list;
+            SetEditor(list_);
             foreach (var value in values)
                 list_.Items.Add(value);
         }

@@ -4,15 +4,11 @@ namespace Utils.Dialog
 {
     public class AskText : AskDialog
     {
-        private MaskedTextBox text_;
+        private MaskedTextBox text_ = new MaskedTextBox();
 
-        public AskText() : this(new MaskedTextBox())
+        public AskText() : base("Value", 60)
         {
-        }
-
-        private AskText(MaskedTextBox text) : base("Value", text, 60)
-        {
-            text_ = text;
+            SetEditor(text_);
         }
 
         public string Value
