@@ -80,7 +80,7 @@ namespace DBMapper
             var mapping = MapStorage.Get<T>();
             var cmd = new SQLCommand();
             cmd.Text = "UPDATE " + mapping.DBTable + " SET " + column.Name + " = " + cmd.Parameter(column.Property.GetValue(item, null))
-                + " WHERE " + mapping.Identity.Name + " = " + cmd.Parameter(mapping.Identity.Property.GetValue(item, null));
+                + ByIdentity(mapping, cmd, item);
             return cmd;
         }
 
@@ -88,8 +88,13 @@ namespace DBMapper
         {
             var mapping = MapStorage.Get<T>();
             var cmd = new SQLCommand();
-            cmd.Text = "DELETE FROM " + mapping.DBTable + " WHERE " + mapping.Identity.Name + " = " + cmd.Parameter(mapping.Identity.Property.GetValue(item, null));
+            cmd.Text = "DELETE FROM " + mapping.DBTable + ByIdentity(mapping, cmd, item);
             return cmd;
+        }
+
+        private static string ByIdentity(TableMapping mapping, SQLCommand cmd, object item)
+        {
+            return " WHERE " + mapping.Identity.Name + " = " + cmd.Parameter(mapping.Identity.Property.GetValue(item, null));
         }
     }
 }
