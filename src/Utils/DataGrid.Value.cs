@@ -191,13 +191,25 @@ namespace Utils
                 if( column.Mask != null ) askDlg.Mask = column.Mask;
 
                 if (askDlg.ShowDialog() == DialogResult.OK)
-                    value = Convert.ChangeType(askDlg.Value, column.Property.Property.PropertyType);
+                {
+                    // A nullable column that allows null takes empty text as null; text that is
+                    // not a number is shown and the edit ends.
+                    try
+                    {
+                        value = (underlyingType != null && !notNull && askDlg.Value.Trim().Length == 0) ? null : Convert.ChangeType(askDlg.Value, underlyingType ?? colPropType);
+                    }
+                    catch (Exception exc)
+                    {
+                        MessageBox.Show(exc.Message);
+                        return;
+                    }
+                }
             }
 
-            // The property is set first, so for a new item the edit stays in memory until
-            // SaveNewItem.
+            // The property is set first, so for the pending new item the edit stays in memory
+            // until SaveNewItem; any other row is written at once.
             column.Property.Property.SetValue(item, value, null);
-            if (!IsNewItemMode)
+            if (item != NewItem)
             {
                 try
                 {

@@ -157,7 +157,7 @@ namespace Utils {
 			if (col>=0 && row >= 0 && e.Button == MouseButtons.Left) {
 				// A pending new item can be edited even in Single mode. Otherwise Single mode
 				// takes the row and closes.
-				if (CanEditItem || (data_.IsNewItemMode)) {
+				if (CanEditItem || (data_.IsNewItemMode && data_.GetItem(row) == data_.NewItem)) {
 					object d = data_.GetItem(row);
 					data_.EditCell(d, col);
 				}

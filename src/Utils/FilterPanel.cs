@@ -104,7 +104,7 @@ namespace Utils {
       string phoneClearSearch_ = null;
       protected string phoneClearSearch {
          get {
-            // Computed once and cached; later edits to the search box do not change this value.
+            // Cached until the search text changes.
             return phoneClearSearch_ ?? ( phoneClearSearch_ = phoneClear( Search ) );
          }
       }
@@ -131,6 +131,7 @@ namespace Utils {
       }
 
       private void txtSearch_TextChanged( object sender, EventArgs e ) {
+         phoneClearSearch_ = null;
          RaiseOnChange();
       }
 

@@ -12,6 +12,28 @@ using Xunit;
 
 namespace Utils.Tests
 {
+    /// <summary>
+    /// The example's table mapped with a nullable number.
+    /// </summary>
+    [Table("Customers")]
+    public class Visitor
+    {
+        [Identity]
+        public long Id { get; set; }
+        public int? Visits { get; set; }
+    }
+
+    /// <summary>
+    /// Keeps the rows whose phone, cleaned, contains the cleaned search.
+    /// </summary>
+    class PhoneSearchFilterPanel : TextSearchFilterPanel<Customer>
+    {
+        public override bool IsValid(Customer item)
+        {
+            return item.Phone != null && phoneClear(item.Phone).Contains(phoneClearSearch);
+        }
+    }
+
     public class DataGridTests
     {
         const string Seed = "INSERT INTO Customers (Name, Phone, Visits, Birthday, Active, Tags) VALUES"
@@ -72,6 +94,17 @@ namespace Utils.Tests
                 Ui.Find<TextBox>(form).Single().Text = " aN ";
                 Assert.Equal(new[] { "Ann" }, Ui.Column(view, "Name"));
             });
+
+            grid = Ui.NewGrid(Seed);
+            grid.FilterPanel = new PhoneSearchFilterPanel { RefreshOnChange = true };
+            Ui.Show(grid, (form, view) =>
+            {
+                var search = Ui.Find<TextBox>(form).Single();
+                search.Text = "123-45";
+                Assert.Equal(new[] { "Ann" }, Ui.Column(view, "Name"));
+                search.Text = "987";
+                Assert.Empty(Ui.Column(view, "Name"));
+            });
         }
 
         [Fact]
@@ -123,6 +156,8 @@ namespace Utils.Tests
             Ui.Show(grid, (form, view) =>
             {
                 object ann = grid.GetItem(0), bob = grid.GetItem(1);
+                // Existing rows are written even while a new row is pending.
+                grid.CreateNewItem();
                 Edit(grid, ann, x => x.Name, f => ((AskText)f).Value = " Anna ");
                 Edit(grid, ann, x => x.Phone, f => { Assert.Equal("(000) 000-0000", ((AskText)f).Mask); ((AskText)f).Value = "5559876543"; });
                 Edit(grid, ann, x => x.Visits, f => ((AskText)f).Value = "7");
@@ -136,12 +171,20 @@ namespace Utils.Tests
                 Assert.Equal("Anna|(555) 987-6543|7||Lost|w,x|2bb80d537b1da3e38bd30361aa855686bde0eacd7162fef6a25fe97bf527a25b|0",
                     Ui.Sql("SELECT Name || '|' || Phone || '|' || Visits || '|' || IFNULL(Birthday, '') || '|' || Status || '|' || Tags || '|' || Password || '|' || Active FROM Customers WHERE Name = 'Anna'"));
                 Assert.Equal(new DateTime(2020, 5, 6), ((Customer)bob).Birthday);
-                Assert.Equal(new[] { "Anna", "Bob" }, Ui.Column(view, "Name"));
+                Assert.Equal(new[] { "", "Anna", "Bob" }, Ui.Column(view, "Name"));
             });
+
+            var visitors = new DataGrid<Visitor>();
+            Ui.Show(visitors, (form, view) =>
+            {
+                Ui.Answer(f => { ((AskText)f).Value = "9"; ((Button)f.AcceptButton).PerformClick(); });
+                visitors.EditCell(visitors.GetItem(1), visitors.Columns.IndexOf(visitors.Get(x => x.Visits)));
+            });
+            Assert.Equal(9L, Ui.Sql("SELECT Visits FROM Customers WHERE Id = 2"));
         }
 
         [Fact]
-        public void Edit_RefusesIdentityGeneratedDefaultedColumnsAndEmptyNotNull()
+        public void Edit_RefusesIdentityGeneratedDefaultedColumnsEmptyNotNullAndNonNumbers()
         {
             var grid = Ui.NewGrid(Seed);
             Ui.Show(grid, (form, view) =>
@@ -159,6 +202,11 @@ namespace Utils.Tests
                 Edit(grid, ann, x => x.Name, f => { ((AskText)f).Value = "  "; Ui.Answer(m => { refused = true; m.Close(); }); });
                 Assert.True(refused);
                 Assert.Equal("Ann", Ui.Sql("SELECT Name FROM Customers WHERE Id = 1"));
+
+                refused = false;
+                Edit(grid, ann, x => x.Visits, f => { ((AskText)f).Value = "many"; Ui.Answer(m => { refused = true; m.Close(); }); });
+                Assert.True(refused);
+                Assert.Equal(3, ((Customer)ann).Visits);
             });
         }
 
