@@ -75,7 +75,7 @@ namespace Utils {
 			this.tbNewItem.RightToLeftAutoMirrorImage = true;
 			this.tbNewItem.Size = new System.Drawing.Size(23, 22);
 			this.tbNewItem.Text = "Add new";
-			this.tbNewItem.Click += new System.EventHandler(this.toolStripButton1_Click);
+			this.tbNewItem.Click += new System.EventHandler(this.tbNewItem_Click);
 			// 
 			// tbSaveItem
 			// 
@@ -86,7 +86,7 @@ namespace Utils {
 			this.tbSaveItem.Size = new System.Drawing.Size(35, 22);
 			this.tbSaveItem.Text = "Save";
 			this.tbSaveItem.Visible = false;
-			this.tbSaveItem.Click += new System.EventHandler(this.toolStripButton2_Click_1);
+			this.tbSaveItem.Click += new System.EventHandler(this.tbSaveItem_Click);
 			// 
 			// tbCancelItem
 			// 
@@ -97,7 +97,7 @@ namespace Utils {
 			this.tbCancelItem.Size = new System.Drawing.Size(47, 22);
 			this.tbCancelItem.Text = "Cancel";
 			this.tbCancelItem.Visible = false;
-			this.tbCancelItem.Click += new System.EventHandler(this.toolStripButton3_Click);
+			this.tbCancelItem.Click += new System.EventHandler(this.tbCancelItem_Click);
 			// 
 			// DataGridDialog
 			// 

@@ -142,7 +142,6 @@ namespace Utils {
 		}
 
 		private void EditItem(object sender, EventArgs e) {
-			string msg = string.Empty;
 			int[] rowcol = (int[])(sender as MenuItem).Tag;
 			object d = data_.GetItem(rowcol[0]);
 
@@ -205,17 +204,17 @@ namespace Utils {
 			}
 		}
 
-		private void toolStripButton1_Click(object sender, EventArgs e) {
+		private void tbNewItem_Click(object sender, EventArgs e) {
 			data_.CreateNewItem();
 		}
 
-		private void toolStripButton2_Click_1(object sender, EventArgs e) {
+		private void tbSaveItem_Click(object sender, EventArgs e) {
 			string msg = string.Empty;
 			if (!data_.SaveNewItem(ref msg))
 				MessageBox.Show(msg);
 		}
 
-		private void toolStripButton3_Click(object sender, EventArgs e) {
+		private void tbCancelItem_Click(object sender, EventArgs e) {
 			data_.CancelNewItem();
 		}
 	}
