@@ -137,20 +137,19 @@ namespace Utils
         /// <returns></returns>
         public static PropertyInfo GetMember(Expression<Func<T, object>> property)
         {
-            var lamda = property as LambdaExpression;
-            if (lamda == null) throw new ArgumentNullException("method");
+            if (property == null) throw new ArgumentNullException("method");
             MemberExpression memberExpr = null;
 
             // A lambda returning a value-type property as object has its body wrapped in a Convert
             // node, so the member access sits in the operand; a reference-type property gives a
             // MemberAccess body directly.
-            if (lamda.Body.NodeType == ExpressionType.Convert)
+            if (property.Body.NodeType == ExpressionType.Convert)
             {
-                memberExpr = ((UnaryExpression)lamda.Body).Operand as MemberExpression;
+                memberExpr = ((UnaryExpression)property.Body).Operand as MemberExpression;
             }
-            else if (lamda.Body.NodeType == ExpressionType.MemberAccess)
+            else if (property.Body.NodeType == ExpressionType.MemberAccess)
             {
-                memberExpr = lamda.Body as MemberExpression;
+                memberExpr = property.Body as MemberExpression;
             }
 
             // Anything other than a plain property access, such as a method call or arithmetic,
@@ -307,9 +306,7 @@ namespace Utils
         /// </summary>
         public void CreateNewItem()
         {
-            // Both branches create a fresh instance; default(T) is null for reference types, so
-            // this uses the Activator path.
-            newItem_ = default(T) as object != null ? (T)new T() : Activator.CreateInstance<T>();
+            newItem_ = new T();
             foreach (var column in Columns)
                 if (column.SetDefaultValue != null)
                     column.Property.Property.SetValue(newItem_, column.SetDefaultValue(), null);

@@ -126,7 +126,6 @@ namespace Utils
 
             var colPropType = column.Property.Property.PropertyType;
             var underlyingType = Nullable.GetUnderlyingType(colPropType);
-            var isValueType = column.Property.Property.PropertyType.IsValueType;
             var notNull = column.IsNotNull;
 
             LoadValues(column);
