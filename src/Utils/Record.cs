@@ -159,8 +159,7 @@ namespace Utils {
 		public byte[] getBlob(string member) {
 			object o= get(member);
 			// A null value passes through, and any non-byte[] value throws InvalidCastException.
-			byte[] s = (byte[])o;
-			return s;
+			return (byte[])o;
 		}
 		public bool getCheckListValue(string member, int index) {
 			string val = getString(member);
